@@ -1002,5 +1002,12 @@ namespace QUATEVIA.API.PP.LEDDA
             {
             }
         }
+
+        public class DatimArchiveNotMatched : Exception
+        {
+            public DatimArchiveNotMatched() : base("Aucune archive ne correspond à la livraison")
+            {
+            }
+        }
     }
 }

@@ -455,7 +455,7 @@ namespace QUATEVIA.API.PP.LEDDA
 
                 if (i != 0)
                 {
-                    new QUATEVIA.LEDDA.Common.LeddaException(@"Code d'erreur V3 : कििि: " + i);
+                    new Quatevia.LEDDA.Common.LeddaException(@"Code d'erreur V3 : कििि: " + i);
                     throw new LEDDA_Engine.DatimException(@"::RSS via v3 -> fichier activité impossible à produire");
                 }
             }

@@ -764,7 +764,7 @@ namespace LEDDA
                         versionAttenduLeDda = line.Substring(10, 32);
                     }
 
-                    string versionCalcule = UtilPOP.ControlIntegrite.CalculVersion(fichiersFx);
+                    string versionCalcule = new QUATEVIA.API.PP.UTILS.ControlIntegrite().CalculVersion(fichiersFx);
 
                     if (versionCalcule != versionAttenduLeDda)
                     {
@@ -1067,6 +1067,7 @@ namespace LEDDA
             this.lblSignDonneesA.Name = "lblSignDonneesA";
             this.lblSignDonneesA.Size = new System.Drawing.Size(116, 13);
             this.lblSignDonneesA.TabIndex = 13;
+            this.lblSignDonneesA.Text = "Signature des données :";
             // 
             // txtSignOutils
             // 
@@ -1083,6 +1084,7 @@ namespace LEDDA
             this.lblSignOutilsA.Name = "lblSignOutilsA";
             this.lblSignOutilsA.Size = new System.Drawing.Size(125, 13);
             this.lblSignOutilsA.TabIndex = 11;
+            this.lblSignOutilsA.Text = "Signature de l'outil LEDDA :";
             // 
             // txtTypeETabA
             // 
@@ -1099,6 +1101,7 @@ namespace LEDDA
             this.lblTypeEtabA.Name = "lblTypeEtabA";
             this.lblTypeEtabA.Size = new System.Drawing.Size(98, 13);
             this.lblTypeEtabA.TabIndex = 9;
+            this.lblTypeEtabA.Text = "Type d'établissement :";
             // 
             // rdbTestA
             // 
@@ -1131,6 +1134,7 @@ namespace LEDDA
             this.lblStatutA.Name = "lblStatutA";
             this.lblStatutA.Size = new System.Drawing.Size(102, 13);
             this.lblStatutA.TabIndex = 6;
+            this.lblStatutA.Text = "Statut :";
             // 
             // txtPeriodeA
             // 
@@ -1156,6 +1160,7 @@ namespace LEDDA
             this.lblDateA.Name = "lblDateA";
             this.lblDateA.Size = new System.Drawing.Size(94, 13);
             this.lblDateA.TabIndex = 3;
+            this.lblDateA.Text = "Date du rapport :";
             // 
             // lblPeriodeA
             // 
@@ -1164,6 +1169,7 @@ namespace LEDDA
             this.lblPeriodeA.Name = "lblPeriodeA";
             this.lblPeriodeA.Size = new System.Drawing.Size(92, 13);
             this.lblPeriodeA.TabIndex = 2;
+            this.lblPeriodeA.Text = "Période :";
             // 
             // txtIdeFinessA
             // 
@@ -1180,6 +1186,7 @@ namespace LEDDA
             this.lblFinessA.Name = "lblFinessA";
             this.lblFinessA.Size = new System.Drawing.Size(45, 13);
             this.lblFinessA.TabIndex = 0;
+            this.lblFinessA.Text = "N° FINESS :";
             // 
             // tabControl
             // 
@@ -1210,6 +1217,7 @@ namespace LEDDA
             this.tabModuleA.Padding = new System.Windows.Forms.Padding(3);
             this.tabModuleA.Size = new System.Drawing.Size(852, 505);
             this.tabModuleA.TabIndex = 0;
+            this.tabModuleA.Text = "Module A";
             this.tabModuleA.UseVisualStyleBackColor = true;
             // 
             // btTrouverRepReferentiel
@@ -1221,6 +1229,7 @@ namespace LEDDA
             this.btTrouverRepReferentiel.Name = "btTrouverRepReferentiel";
             this.btTrouverRepReferentiel.Size = new System.Drawing.Size(40, 41);
             this.btTrouverRepReferentiel.TabIndex = 9;
+            this.btTrouverRepReferentiel.Text = "...";
             this.btTrouverRepReferentiel.UseVisualStyleBackColor = true;
             this.btTrouverRepReferentiel.Click += new System.EventHandler(this.btTrouverRepReferentiel_Click);
             // 
@@ -1238,6 +1247,7 @@ namespace LEDDA
             this.lblReferentiel.Name = "lblReferentiel";
             this.lblReferentiel.Size = new System.Drawing.Size(186, 13);
             this.lblReferentiel.TabIndex = 7;
+            this.lblReferentiel.Text = "Répertoire d'export :";
             // 
             // btTrouverRepSauvegardeA
             // 
@@ -1248,6 +1258,7 @@ namespace LEDDA
             this.btTrouverRepSauvegardeA.Name = "btTrouverRepSauvegardeA";
             this.btTrouverRepSauvegardeA.Size = new System.Drawing.Size(40, 41);
             this.btTrouverRepSauvegardeA.TabIndex = 3;
+            this.btTrouverRepSauvegardeA.Text = "...";
             this.btTrouverRepSauvegardeA.UseVisualStyleBackColor = true;
             this.btTrouverRepSauvegardeA.Click += new System.EventHandler(this.btTrouverRepSauvegardeA_Click);
             // 
@@ -1272,6 +1283,7 @@ namespace LEDDA
             this.btnPrevisualiserA.Name = "btnPrevisualiserA";
             this.btnPrevisualiserA.Size = new System.Drawing.Size(120, 23);
             this.btnPrevisualiserA.TabIndex = 11;
+            this.btnPrevisualiserA.Text = "Prévisualiser";
             this.btnPrevisualiserA.UseVisualStyleBackColor = true;
             this.btnPrevisualiserA.Click += new System.EventHandler(this.btnPrevisualiserA_Click);
             // 
@@ -1281,6 +1293,7 @@ namespace LEDDA
             this.btnTraiterA.Name = "btnTraiterA";
             this.btnTraiterA.Size = new System.Drawing.Size(75, 23);
             this.btnTraiterA.TabIndex = 10;
+            this.btnTraiterA.Text = "Traiter";
             this.btnTraiterA.UseVisualStyleBackColor = true;
             this.btnTraiterA.Click += new System.EventHandler(this.btnQuiterA_Click);
             // 
@@ -1293,6 +1306,7 @@ namespace LEDDA
             this.btTrouverFichierA.Name = "btTrouverFichierA";
             this.btTrouverFichierA.Size = new System.Drawing.Size(40, 41);
             this.btTrouverFichierA.TabIndex = 6;
+            this.btTrouverFichierA.Text = "...";
             this.btTrouverFichierA.UseVisualStyleBackColor = true;
             this.btTrouverFichierA.Click += new System.EventHandler(this.trouverFichierExtraction_Click);
             // 
@@ -1310,6 +1324,7 @@ namespace LEDDA
             this.lblFileA.Name = "lblFileA";
             this.lblFileA.Size = new System.Drawing.Size(221, 13);
             this.lblFileA.TabIndex = 4;
+            this.lblFileA.Text = "Livraison à traiter (fichier .ldd) :";
             // 
             // tabModuleB
             // 
@@ -1330,6 +1345,7 @@ namespace LEDDA
             this.tabModuleB.Padding = new System.Windows.Forms.Padding(3);
             this.tabModuleB.Size = new System.Drawing.Size(852, 505);
             this.tabModuleB.TabIndex = 1;
+            this.tabModuleB.Text = "Module B";
             this.tabModuleB.UseVisualStyleBackColor = true;
             this.tabModuleB.Layout += new System.Windows.Forms.LayoutEventHandler(this.frmTraitement_Layout);
             // 
@@ -1342,6 +1358,7 @@ namespace LEDDA
             this.btRepSauvegardeB.Name = "btRepSauvegardeB";
             this.btRepSauvegardeB.Size = new System.Drawing.Size(40, 41);
             this.btRepSauvegardeB.TabIndex = 3;
+            this.btRepSauvegardeB.Text = "...";
             this.btRepSauvegardeB.UseVisualStyleBackColor = true;
             this.btRepSauvegardeB.Click += new System.EventHandler(this.btRetrouverRepTravailB_Click);
             // 
@@ -1369,6 +1386,7 @@ namespace LEDDA
             this.btTrouverRepOutputB.Name = "btTrouverRepOutputB";
             this.btTrouverRepOutputB.Size = new System.Drawing.Size(40, 41);
             this.btTrouverRepOutputB.TabIndex = 9;
+            this.btTrouverRepOutputB.Text = "...";
             this.btTrouverRepOutputB.UseVisualStyleBackColor = true;
             this.btTrouverRepOutputB.Click += new System.EventHandler(this.btTrouverRepTempB_Click);
             // 
@@ -1386,6 +1404,7 @@ namespace LEDDA
             this.lblModuleBDestOutput.Name = "lblModuleBDestOutput";
             this.lblModuleBDestOutput.Size = new System.Drawing.Size(218, 13);
             this.lblModuleBDestOutput.TabIndex = 7;
+            this.lblModuleBDestOutput.Text = "Répertoire de sortie :";
             // 
             // grpInfoB
             // 
@@ -1425,6 +1444,7 @@ namespace LEDDA
             this.lblSignDonneesB.Name = "lblSignDonneesB";
             this.lblSignDonneesB.Size = new System.Drawing.Size(116, 13);
             this.lblSignDonneesB.TabIndex = 15;
+            this.lblSignDonneesB.Text = "Signature des données :";
             // 
             // txtSignOutilsB
             // 
@@ -1441,6 +1461,7 @@ namespace LEDDA
             this.lblSignOutilsB.Name = "lblSignOutilsB";
             this.lblSignOutilsB.Size = new System.Drawing.Size(125, 13);
             this.lblSignOutilsB.TabIndex = 11;
+            this.lblSignOutilsB.Text = "Signature de l'outil LEDDA :";
             // 
             // txtTypeETabB
             // 
@@ -1457,6 +1478,7 @@ namespace LEDDA
             this.lblTypeEtabB.Name = "lblTypeEtabB";
             this.lblTypeEtabB.Size = new System.Drawing.Size(98, 13);
             this.lblTypeEtabB.TabIndex = 9;
+            this.lblTypeEtabB.Text = "Type d'établissement :";
             // 
             // rbTestB
             // 
@@ -1489,6 +1511,7 @@ namespace LEDDA
             this.lblStatutB.Name = "lblStatutB";
             this.lblStatutB.Size = new System.Drawing.Size(102, 13);
             this.lblStatutB.TabIndex = 6;
+            this.lblStatutB.Text = "Statut :";
             // 
             // txtPeriodeB
             // 
@@ -1514,6 +1537,7 @@ namespace LEDDA
             this.lblDateB.Name = "lblDateB";
             this.lblDateB.Size = new System.Drawing.Size(94, 13);
             this.lblDateB.TabIndex = 3;
+            this.lblDateB.Text = "Date du rapport :";
             // 
             // lblPeriodeB
             // 
@@ -1522,6 +1546,7 @@ namespace LEDDA
             this.lblPeriodeB.Name = "lblPeriodeB";
             this.lblPeriodeB.Size = new System.Drawing.Size(92, 13);
             this.lblPeriodeB.TabIndex = 2;
+            this.lblPeriodeB.Text = "Période :";
             // 
             // txtIdeFinessB
             // 
@@ -1538,6 +1563,7 @@ namespace LEDDA
             this.lblFinessB.Name = "lblFinessB";
             this.lblFinessB.Size = new System.Drawing.Size(45, 13);
             this.lblFinessB.TabIndex = 0;
+            this.lblFinessB.Text = "N° FINESS :";
             // 
             // btnPrevisuB
             // 
@@ -1545,6 +1571,7 @@ namespace LEDDA
             this.btnPrevisuB.Name = "btnPrevisuB";
             this.btnPrevisuB.Size = new System.Drawing.Size(151, 23);
             this.btnPrevisuB.TabIndex = 11;
+            this.btnPrevisuB.Text = "Prévisualiser";
             this.btnPrevisuB.UseVisualStyleBackColor = true;
             this.btnPrevisuB.Click += new System.EventHandler(this.btnPrevisuB_Click);
             // 
@@ -1554,6 +1581,7 @@ namespace LEDDA
             this.btnTraiterB.Name = "btnTraiterB";
             this.btnTraiterB.Size = new System.Drawing.Size(75, 23);
             this.btnTraiterB.TabIndex = 10;
+            this.btnTraiterB.Text = "Traiter";
             this.btnTraiterB.UseVisualStyleBackColor = true;
             this.btnTraiterB.Click += new System.EventHandler(this.btnTraiterB_Click);
             // 
@@ -1571,6 +1599,7 @@ namespace LEDDA
             this.lblFileB.Name = "lblFileB";
             this.lblFileB.Size = new System.Drawing.Size(206, 13);
             this.lblFileB.TabIndex = 4;
+            this.lblFileB.Text = "Fichier d'activité à traiter (.ldd) :";
             // 
             // btTrouverFichierB
             // 
@@ -1581,6 +1610,7 @@ namespace LEDDA
             this.btTrouverFichierB.Name = "btTrouverFichierB";
             this.btTrouverFichierB.Size = new System.Drawing.Size(40, 41);
             this.btTrouverFichierB.TabIndex = 6;
+            this.btTrouverFichierB.Text = "...";
             this.btTrouverFichierB.UseVisualStyleBackColor = true;
             this.btTrouverFichierB.Click += new System.EventHandler(this.btTrouverFichierB_Click);
             // 
@@ -1602,11 +1632,13 @@ namespace LEDDA
             this.quitterToolStripMenuItem});
             this.fichierToolStripMenuItem.Name = "fichierToolStripMenuItem";
             this.fichierToolStripMenuItem.Size = new System.Drawing.Size(54, 20);
+            this.fichierToolStripMenuItem.Text = "&Fichier";
             // 
             // quitterToolStripMenuItem
             // 
             this.quitterToolStripMenuItem.Name = "quitterToolStripMenuItem";
             this.quitterToolStripMenuItem.Size = new System.Drawing.Size(111, 22);
+            this.quitterToolStripMenuItem.Text = "&Quitter";
             this.quitterToolStripMenuItem.Click += new System.EventHandler(this.quitterToolStripMenuItem_Click);
             // 
             // toolStripMenuItem1
@@ -1620,11 +1652,13 @@ namespace LEDDA
             this.aProposToolStripMenuItem});
             this.aideToolStripMenuItem.Name = "aideToolStripMenuItem";
             this.aideToolStripMenuItem.Size = new System.Drawing.Size(43, 20);
+            this.aideToolStripMenuItem.Text = "&Aide";
             // 
             // aProposToolStripMenuItem
             // 
             this.aProposToolStripMenuItem.Name = "aProposToolStripMenuItem";
             this.aProposToolStripMenuItem.Size = new System.Drawing.Size(122, 22);
+            this.aProposToolStripMenuItem.Text = "À &propos";
             this.aProposToolStripMenuItem.Click += new System.EventHandler(this.aProposToolStripMenuItem_Click);
             // 
             // fichierToolStripMenuItem1
@@ -1633,11 +1667,13 @@ namespace LEDDA
             this.quitterToolStripMenuItem1});
             this.fichierToolStripMenuItem1.Name = "fichierToolStripMenuItem1";
             this.fichierToolStripMenuItem1.Size = new System.Drawing.Size(50, 20);
+            this.fichierToolStripMenuItem1.Text = "&Fichier";
             // 
             // quitterToolStripMenuItem1
             // 
             this.quitterToolStripMenuItem1.Name = "quitterToolStripMenuItem1";
             this.quitterToolStripMenuItem1.Size = new System.Drawing.Size(111, 22);
+            this.quitterToolStripMenuItem1.Text = "&Quitter";
             this.quitterToolStripMenuItem1.Click += new System.EventHandler(this.quitterToolStripMenuItem_Click);
             // 
             // fichierToolStripMenuItem2
@@ -1646,11 +1682,13 @@ namespace LEDDA
             this.quitterToolStripMenuItem2});
             this.fichierToolStripMenuItem2.Name = "fichierToolStripMenuItem2";
             this.fichierToolStripMenuItem2.Size = new System.Drawing.Size(50, 20);
+            this.fichierToolStripMenuItem2.Text = "&Fichier";
             // 
             // quitterToolStripMenuItem2
             // 
             this.quitterToolStripMenuItem2.Name = "quitterToolStripMenuItem2";
             this.quitterToolStripMenuItem2.Size = new System.Drawing.Size(111, 22);
+            this.quitterToolStripMenuItem2.Text = "&Quitter";
             // 
             // btQuiter
             // 
@@ -1658,6 +1696,7 @@ namespace LEDDA
             this.btQuiter.Name = "btQuiter";
             this.btQuiter.Size = new System.Drawing.Size(75, 23);
             this.btQuiter.TabIndex = 12;
+            this.btQuiter.Text = "Quitter";
             this.btQuiter.UseVisualStyleBackColor = true;
             this.btQuiter.Click += new System.EventHandler(this.btQuiter_Click);
             // 
@@ -1665,11 +1704,13 @@ namespace LEDDA
             // 
             this.fichierToolStripMenuItem3.Name = "fichierToolStripMenuItem3";
             this.fichierToolStripMenuItem3.Size = new System.Drawing.Size(50, 20);
+            this.fichierToolStripMenuItem3.Text = "&Fichier";
             // 
             // quitterToolStripMenuItem3
             // 
             this.quitterToolStripMenuItem3.Name = "quitterToolStripMenuItem3";
             this.quitterToolStripMenuItem3.Size = new System.Drawing.Size(152, 22);
+            this.quitterToolStripMenuItem3.Text = "&Quitter";
             this.quitterToolStripMenuItem3.Click += new System.EventHandler(this.quitterToolStripMenuItem_Click);
             // 
             // frmTraitement
@@ -1685,6 +1726,7 @@ namespace LEDDA
             this.MainMenuStrip = this.menuStrip;
             this.MaximizeBox = false;
             this.Name = "frmTraitement";
+            this.Text = "LEDDA";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Load += new System.EventHandler(this.frmTraitement_Load);
             this.grpInfoA.ResumeLayout(false);

@@ -23,6 +23,11 @@ namespace SingleInstanceLauncher
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);
                 Bootstrapper.StartupInitializer.Initialize();
+                // Sous Mono, sans ce gestionnaire, une exception non gérée de la fenêtre (ainsi au
+                // Load, quand VERSION.txt manque) arrête la boucle de messages ; sous Windows la
+                // boîte d'exception par défaut laisse continuer. L'exception est écrite sur la
+                // sortie d'erreur et la fenêtre reste ouverte.
+                Application.ThreadException += delegate(object sender, System.Threading.ThreadExceptionEventArgs e) { Console.Error.WriteLine(e.Exception); };
                 Application.Run(new frmTraitement());
                 // This call after Run keeps the mutex referenced while the window is open, and
                 // lets the next launch start.
