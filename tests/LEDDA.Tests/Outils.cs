@@ -28,6 +28,8 @@ namespace LEDDA.Tests
             Directory.CreateDirectory(donnees);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", donnees);
             Assert.Equal(donnees, Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData));
+            // L'état du module A vu par LEDDA_B est statique : chaque test repart sans état.
+            new QUATEVIA.API.PP.LEDDA.LEDDA_B().Statemod_a = null;
             return donnees;
         }
 
@@ -36,19 +38,46 @@ namespace LEDDA.Tests
             return (T)objet.GetType().GetField(nom, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(objet);
         }
 
+        public static string Ressource(string nom)
+        {
+            return new System.Resources.ResourceManager("LEDDA.Properties.Resources", typeof(frmTraitement).Assembly).GetString(nom);
+        }
+
         public static void FixerChamp(object objet, string nom, object valeur)
         {
             objet.GetType().GetField(nom, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(objet, valeur);
         }
 
         /// <summary>
-        /// Lance l'action et rend le texte de chaque boîte de message qu'elle affiche, en fermant
-        /// chacune (boîte de message de Mono).
+        /// Texte de chaque boîte de message affichée depuis le démarrage (chacune est fermée).
+        /// </summary>
+        private static readonly List<string> messages = new List<string>();
+
+        /// <summary>
+        /// Lance l'action dans le programme démarré et rend le texte des boîtes de message qu'elle
+        /// a affichées.
         /// </summary>
         public static List<string> MessagesAffiches(Action action)
         {
-            List<string> messages = new List<string>();
-            using (Timer minuterie = new Timer { Interval = 100 })
+            int debut = messages.Count;
+            action();
+            Application.DoEvents();
+            return messages.Skip(debut).ToList();
+        }
+
+        /// <summary>
+        /// Démarre le programme par son point d'entrée (Program.Main) et, la fenêtre principale
+        /// affichée, lui applique l'action dans sa boucle de messages, puis ferme les fenêtres.
+        /// Toute boîte de message est relevée puis fermée.
+        /// </summary>
+        public static void Demarrer(Action<frmTraitement> pendant)
+        {
+            Exception erreur = null;
+            bool lancee = false;
+            bool faite = false;
+            int attente = 0;
+            messages.Clear();
+            using (Timer minuterie = new Timer { Interval = 50 })
             {
                 minuterie.Tick += delegate
                 {
@@ -57,49 +86,38 @@ namespace LEDDA.Tests
                         messages.Add((string)boite.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(boite));
                         boite.Close();
                     }
-                };
-                minuterie.Start();
-                action();
-            }
-            return messages;
-        }
-
-        /// <summary>
-        /// Démarre le programme par son point d'entrée (Program.Main) et, la fenêtre principale
-        /// affichée, lui applique l'action dans sa boucle de messages, puis ferme les fenêtres.
-        /// </summary>
-        public static void Demarrer(Action<frmTraitement> pendant)
-        {
-            Exception erreur = null;
-            bool faite = false;
-            int attente = 0;
-            using (Timer minuterie = new Timer { Interval = 100 })
-            {
-                minuterie.Tick += delegate
-                {
                     frmTraitement fenetre = Application.OpenForms.OfType<frmTraitement>().FirstOrDefault();
-                    if ((fenetre == null || !fenetre.Visible) && ++attente < 100)
+                    if (lancee || ((fenetre == null || !fenetre.Visible) && ++attente < 200))
                     {
                         return;
                     }
-                    minuterie.Stop();
-                    try
+                    lancee = true;
+                    // L'action part de la boucle de messages, hors de ce Tick, pour que la
+                    // minuterie continue de relever les boîtes de message qu'elle affiche.
+                    Application.OpenForms[0].BeginInvoke(new MethodInvoker(delegate
                     {
-                        Assert.NotNull(fenetre);
-                        Assert.True(fenetre.Visible);
-                        pendant(fenetre);
-                        faite = true;
-                    }
-                    catch (Exception ex)
-                    {
-                        erreur = ex;
-                    }
-                    foreach (Form ouverte in Application.OpenForms.Cast<Form>().ToArray())
-                    {
-                        ouverte.Close();
-                    }
+                        try
+                        {
+                            Assert.NotNull(fenetre);
+                            Assert.True(fenetre.Visible);
+                            pendant(fenetre);
+                            faite = true;
+                        }
+                        catch (Exception ex)
+                        {
+                            erreur = ex;
+                        }
+                        foreach (Form ouverte in Application.OpenForms.Cast<Form>().ToArray())
+                        {
+                            ouverte.Close();
+                        }
+                    }));
                 };
                 minuterie.Start();
+                // Le mutex nommé d'un démarrage précédent de ce processus n'est libéré qu'à sa
+                // finalisation ; sinon ce démarrage se croirait une seconde instance.
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
                 typeof(frmTraitement).Assembly.EntryPoint.Invoke(null, new object[0]);
             }
             if (erreur != null)
