@@ -20,29 +20,34 @@ namespace LEDDA
             get { return (TRAITEMENTDataTable)this.Tables["TRAITEMENT"]; }
         }
 
-        protected static void AjouterColonnes(DataTable table, params string[] colonnes)
+        /// <summary>
+        /// Table typée : colonnes de chaînes, lignes de type TLigne.
+        /// </summary>
+        public abstract class TableTypee<TLigne> : DataTable where TLigne : DataRow
         {
-            foreach (string colonne in colonnes)
+            protected TableTypee(string nomTable, params string[] colonnes) : base(nomTable)
             {
-                table.Columns.Add(colonne, typeof(string));
+                foreach (string colonne in colonnes)
+                {
+                    this.Columns.Add(colonne, typeof(string));
+                }
+            }
+
+            protected override Type GetRowType()
+            {
+                return typeof(TLigne);
             }
         }
 
-        public class TRAITEMENTDataTable : DataTable
+        public class TRAITEMENTDataTable : TableTypee<TRAITEMENTRow>
         {
-            public TRAITEMENTDataTable() : base("TRAITEMENT")
+            public TRAITEMENTDataTable() : base("TRAITEMENT", "date", "periode", "Finess", "Statut", "type", "signature", "signaturedonnees")
             {
-                AjouterColonnes(this, "date", "periode", "Finess", "Statut", "type", "signature", "signaturedonnees");
             }
 
             public TRAITEMENTRow NewTRAITEMENTRow()
             {
                 return (TRAITEMENTRow)this.NewRow();
-            }
-
-            protected override Type GetRowType()
-            {
-                return typeof(TRAITEMENTRow);
             }
 
             protected override DataRow NewRowFromBuilder(DataRowBuilder builder)

@@ -1,4 +1,3 @@
-using System;
 using System.Data;
 
 namespace LEDDA
@@ -18,21 +17,15 @@ namespace LEDDA
             get { return (ACTIVITEDataTable)this.Tables["ACTIVITE"]; }
         }
 
-        public class ACTIVITEDataTable : DataTable
+        public class ACTIVITEDataTable : TableTypee<ACTIVITERow>
         {
-            public ACTIVITEDataTable() : base("ACTIVITE")
+            public ACTIVITEDataTable() : base("ACTIVITE", "numero", "libelle", "EffectifPmsiSansDoublons", "EffectifLedda", "EffectifLeddaSansDoublons", "TypeActiv", "Fichiercsv")
             {
-                AjouterColonnes(this, "numero", "libelle", "EffectifPmsiSansDoublons", "EffectifLedda", "EffectifLeddaSansDoublons", "TypeActiv", "Fichiercsv");
             }
 
             public ACTIVITERow NewACTIVITERow()
             {
                 return (ACTIVITERow)this.NewRow();
-            }
-
-            protected override Type GetRowType()
-            {
-                return typeof(ACTIVITERow);
             }
 
             protected override DataRow NewRowFromBuilder(DataRowBuilder builder)

@@ -1,4 +1,3 @@
-using System;
 using System.Data;
 
 namespace LEDDA
@@ -18,21 +17,15 @@ namespace LEDDA
             get { return (ACTRSSDataTable)this.Tables["ACTRSS"]; }
         }
 
-        public class ACTRSSDataTable : DataTable
+        public class ACTRSSDataTable : TableTypee<ACTRSSRow>
         {
-            public ACTRSSDataTable() : base("ACTRSS")
+            public ACTRSSDataTable() : base("ACTRSS", "NumActivite", "NumRss")
             {
-                AjouterColonnes(this, "NumActivite", "NumRss");
             }
 
             public ACTRSSRow NewACTRSSRow()
             {
                 return (ACTRSSRow)this.NewRow();
-            }
-
-            protected override Type GetRowType()
-            {
-                return typeof(ACTRSSRow);
             }
 
             protected override DataRow NewRowFromBuilder(DataRowBuilder builder)
