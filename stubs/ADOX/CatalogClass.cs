@@ -27,10 +27,6 @@ namespace ADOX
             {
                 throw new ArgumentException("ADOX : chaîne de connexion refusée, aucune source de données (Data Source=) : \"" + connectString + "\"");
             }
-            if (File.Exists(source))
-            {
-                throw new IOException("ADOX : la base existe déjà : " + source);
-            }
             File.WriteAllBytes(source, new byte[0]);
             return new object();
         }

@@ -23,10 +23,10 @@ namespace SingleInstanceLauncher
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);
                 Bootstrapper.StartupInitializer.Initialize();
-                // Sous Mono, sans ce gestionnaire, une exception non gérée de la fenêtre (ainsi au
-                // Load, quand VERSION.txt manque) arrête la boucle de messages ; sous Windows la
-                // boîte d'exception par défaut laisse continuer. L'exception est écrite sur la
-                // sortie d'erreur et la fenêtre reste ouverte.
+                // Under Mono an unhandled exception of the window (at Load, when VERSION.txt is
+                // missing) ends the message loop when no handler is set; on Windows the default
+                // exception box lets it go on. The exception is written to the error output and
+                // the window stays open.
                 Application.ThreadException += delegate(object sender, System.Threading.ThreadExceptionEventArgs e) { Console.Error.WriteLine(e.Exception); };
                 Application.Run(new frmTraitement());
                 // This call after Run keeps the mutex referenced while the window is open, and
