@@ -30,8 +30,7 @@ namespace LEDDA.Tests
         [Fact]
         public void LEmpreinteDesFichiersEstLeMd5DeLeurSuiteEnBase32()
         {
-            string dossier = Path.Combine(Path.GetTempPath(), "ledda-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dossier);
+            string dossier = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ledda-tests", Guid.NewGuid().ToString("N"))).FullName;
             string tra = Path.Combine(dossier, "TRA.XML");
             string sav = Path.Combine(dossier, "SAV.XML");
             File.WriteAllText(tra, "<FICHIER><BS><R9115>750000001</R9115></BS></FICHIER>");
@@ -50,8 +49,7 @@ namespace LEDDA.Tests
         [Fact]
         public void LaVersionEstLEmpreinteDeLaListeDesEmpreintesEnUtf8()
         {
-            string dossier = Path.Combine(Path.GetTempPath(), "ledda-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dossier);
+            string dossier = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ledda-tests", Guid.NewGuid().ToString("N"))).FullName;
             string exe = Path.Combine(dossier, "LEDDA.exe");
             string dll = Path.Combine(dossier, "LEDDA_A.dll");
             File.WriteAllText(exe, "programme");

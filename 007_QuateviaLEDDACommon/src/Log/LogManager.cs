@@ -12,7 +12,7 @@ namespace Quatevia.Common.Log
     {
         private static readonly object verrou = new object();
 
-        public static string CheminJournal
+        private static string CheminJournal
         {
             get
             {
