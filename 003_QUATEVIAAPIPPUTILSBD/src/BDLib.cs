@@ -13,10 +13,9 @@ namespace QUATEVIA.API.PP.UTILS.BD
         #region DataMembers
         
         /// <summary>
-        /// Static, so every BDLib instance shares one connection string. Constructing or setting a
-        /// new one changes it for all existing instances.
+        /// Chaque instance garde sa propre chaîne de connexion.
         /// </summary>
-        private static string sConnectionBase;
+        private string sConnectionBase;
         #endregion
         #endregion
         #region Accesseurs
@@ -51,9 +50,9 @@ namespace QUATEVIA.API.PP.UTILS.BD
             }
             catch (Exception ex)
             {
-                // The new exception wraps ex.InnerException rather than ex, so the original stack
-                // trace is lost and the inner one may be null.
-                throw new BDLibException(ex.Message, ex.InnerException);
+                // The new exception wraps ex itself, so its type, details and stack trace stay
+                // available as the cause.
+                throw new BDLibException(ex.Message, ex);
             }
             finally
             {
@@ -82,7 +81,7 @@ namespace QUATEVIA.API.PP.UTILS.BD
             }
             catch (Exception ex)
             {
-                throw new BDLibException(ex.Message,ex.InnerException );
+                throw new BDLibException(ex.Message,ex);
             }
             finally
             {
@@ -113,9 +112,8 @@ namespace QUATEVIA.API.PP.UTILS.BD
                 //On catch pas l'execption pour les drop table qui peuvent générer des erreurs (table non existante)
                 if (!sRequete.StartsWith("DROP"))
                 {
-                    // The statement text goes into the message. Only the inner exception of ex is
-                    // passed on, so ex itself is not kept as the cause.
-                    throw new BDLibException(sRequete + Environment.NewLine + ex.Message,ex.InnerException);
+                    // The statement text goes into the message, and ex is kept as the cause.
+                    throw new BDLibException(sRequete + Environment.NewLine + ex.Message,ex);
                 }
             }
             finally
@@ -148,7 +146,7 @@ namespace QUATEVIA.API.PP.UTILS.BD
             }
             catch (Exception ex)
             {
-                throw new BDLibException(ex.Message,ex.InnerException);
+                throw new BDLibException(ex.Message,ex);
             } 
             finally
             {
@@ -209,7 +207,7 @@ namespace QUATEVIA.API.PP.UTILS.BD
                         // If iTypBD is neither 1 nor 2, sRequete stays empty and the empty
                         // statement is still sent, so the call fails after the table has already
                         // been dropped.
-                        sRequete = "SELECT * INTO " + sNomTable + " FROM OPENROWSET('Microsoft.Jet.OLEDB.4.0','Text;Database=" + MonFichier.DirectoryName + ";','SELECT * FROM " + sNomFichier + "')";
+                        sRequete = "SELECT * INTO " + sNomTable + " FROM OPENROWSET('Microsoft.Jet.OLEDB.4.0','Text;Database=" + MonFichier.DirectoryName + ";','SELECT * FROM " + MonFichier.Name + "')";
                         break;
                 }
                 // Any failure of this DROP is swallowed by doREQ_ACT because the text starts with
@@ -220,7 +218,7 @@ namespace QUATEVIA.API.PP.UTILS.BD
             }
             catch (Exception ex)
             {
-                throw new BDLibException(ex.Message, ex.InnerException);
+                throw new BDLibException(ex.Message, ex);
             }
         }
 

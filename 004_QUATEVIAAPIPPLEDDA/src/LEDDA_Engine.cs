@@ -422,9 +422,21 @@ namespace QUATEVIA.API.PP.LEDDA
                 {
                     Directory.CreateDirectory(text);
                 }
-                if (new CatalogClass().Create(connectionString) == null)
+                CatalogClass catalog = new CatalogClass();
+                object connexion = catalog.Create(connectionString);
+                if (connexion == null)
                 {
                     throw new Exception(StringLookup.Texts.S6JTC1MJA(786));
+                }
+                // Create leaves its connection open on the new file: it and the catalog are
+                // released here, so DropDB or a later CreateDB can delete the file.
+                if (Marshal.IsComObject(connexion))
+                {
+                    Marshal.FinalReleaseComObject(connexion);
+                }
+                if (Marshal.IsComObject(catalog))
+                {
+                    Marshal.FinalReleaseComObject(catalog);
                 }
                 dbConnectionString = connectionString;
             }

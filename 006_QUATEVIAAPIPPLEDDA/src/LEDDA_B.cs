@@ -288,7 +288,7 @@ namespace QUATEVIA.API.PP.LEDDA
 
                 // The ordering here is not relied on for the output, which is sorted again after
                 // the join.
-                cmd.CommandText = "SELECT [NUMSEQECH],[FINESS],[NUMLIGNE],[CPT],[INTACT],[EFFACT],[EFFECH],[DATEDEB],[DATEFIN],[DATA] FROM [RSS] ORDER BY [NUMSEQECH] ASC,[NUMLIGNE] ASC";
+                cmd.CommandText = "SELECT [NUMSEQECH],[FINESS],[NUMLIGNE],[CPT] AS [CPTSEQUENCE],[INTACT],[EFFACT],[EFFECH],[DATEDEB],[DATEFIN],[DATA],[NUMRSS] FROM [RSS] ORDER BY [NUMSEQECH] ASC,[NUMLIGNE] ASC";
                 dtr = cmd.ExecuteReader();
 
                 List<RssDefinition> lst_data_RSS_DEF = dtr.AsEnumerable().ToList();
@@ -506,6 +506,11 @@ namespace QUATEVIA.API.PP.LEDDA
                 cnn.Close();
             }
             catch (Exception e) { throw e; }
+            finally
+            {
+                if (dataReader_rss != null) dataReader_rss.Close();
+                if (cnn != null) cnn.Close();
+            }
             // Any exception is rethrown, so when this method returns, the list is never null. It
             // is empty if the table has no rows, and each row holds every column converted to a
             // string.

@@ -25,7 +25,7 @@ namespace Quatevia.LEDDA.Common
             LogManager.fatal("Context:" + Context);
             // Only the inner exception's stack trace is recorded, not its message or type; a stack
             // trace exists only once that exception has been thrown.
-            LogManager.fatal("innerException StackTrace:" + innerException.StackTrace);
+            LogManager.fatal("innerException StackTrace:" + innerException?.StackTrace);
         }
 
 
@@ -58,7 +58,7 @@ namespace Quatevia.LEDDA.Common
         {
             LogManager.fatal("message:" + message);
             // Same entries as the three-argument overload, minus the context line.
-            LogManager.fatal("innerException StackTrace:" + inner.StackTrace);
+            LogManager.fatal("innerException StackTrace:" + inner?.StackTrace);
 
         }
     }

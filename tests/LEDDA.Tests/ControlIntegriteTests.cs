@@ -44,6 +44,27 @@ namespace LEDDA.Tests
             File.AppendAllText(sav, " modifiée");
             Assert.NotEqual(empreinte, controle.CalculHashFiles(new[] { tra, sav }));
             Assert.Equal("", controle.CalculHashFiles(new[] { tra, Path.Combine(dossier, "absent") }));
+
+            // Un fichier qu'un autre lecteur tient ouvert se lit aussi.
+            using (new FileStream(sav, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                Assert.Equal(Empreinte(File.ReadAllBytes(tra).Concat(File.ReadAllBytes(sav)).ToArray()), controle.CalculHashFiles(new[] { tra, sav }));
+            }
+        }
+
+        [Fact]
+        public void UnManifesteNEstPasEcritSiUnFichierManque()
+        {
+            string dossier = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ledda-tests", Guid.NewGuid().ToString("N"))).FullName;
+            string tra = Path.Combine(dossier, "TRA.XML");
+            string manifeste = Path.Combine(dossier, "ERREUR_SIGN.TXT");
+            File.WriteAllText(tra, "<FICHIER/>");
+            ControlIntegrite controle = new ControlIntegrite();
+
+            Assert.False(controle.GenereManifesteMulti(new[] { tra, Path.Combine(dossier, "absent") }, manifeste));
+            Assert.False(File.Exists(manifeste));
+            Assert.True(controle.GenereManifesteMulti(new[] { tra }, manifeste));
+            Assert.Equal(controle.CalculHashFiles(new[] { tra }), File.ReadAllLines(manifeste)[0]);
         }
 
         [Fact]

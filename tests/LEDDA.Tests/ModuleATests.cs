@@ -1,4 +1,6 @@
 using System.IO;
+using System.IO.Compression;
+using System.Reflection;
 using System.Windows.Forms;
 using QUATEVIA.API.PP.LEDDA;
 using Xunit;
@@ -55,6 +57,44 @@ namespace LEDDA.Tests
                 Assert.Equal(new[] { "ADOX : chaîne de connexion refusée, aucune source de données (Data Source=) : \"" + donnees + "\"" }, messages);
                 Assert.Equal(ldd, Outils.Champ<LEDDA_A>(fenetre, "leddaA").FE_FileName);
             });
+        }
+
+        /// <summary>
+        /// Reconnaissance d'une archive LEDDARSF_*.zip et de son .rsa par leur signature, dans un
+        /// dossier de travail dont le chemin porte un tiret (« ledda-tests »).
+        /// </summary>
+        [Fact]
+        public void UneArchiveSeReconnaitQuandLeCheminPorteUnTiret()
+        {
+            string donnees = Outils.NouveauDossierDonnees();
+            string dossier = Path.GetDirectoryName(donnees);
+            Assert.Contains("-", donnees);
+            string zip = Directory.CreateDirectory(Path.Combine(dossier, "zip")).FullName;
+            string rsa = Directory.CreateDirectory(Path.Combine(dossier, "rsa")).FullName;
+            File.WriteAllText(Path.Combine(zip, "A.TRA"), "facturation");
+            File.WriteAllText(Path.Combine(rsa, "B.SEC"), "résumés");
+            string archive = Path.Combine(dossier, "LEDDARSF_1.zip");
+            ZipFile.CreateFromDirectory(zip, archive);
+            ZipFile.CreateFromDirectory(rsa, Path.Combine(dossier, "LEDDARSF_1.rsa"));
+            LEDDA_A leddaA = new LEDDA_A();
+            typeof(LEDDA_Engine).GetField("signdata", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(leddaA, new QUATEVIA.API.PP.UTILS.ControlIntegrite().CalculVersion(new[] { Path.Combine(zip, "A.TRA"), Path.Combine(rsa, "B.SEC") }));
+
+            object reconnue = typeof(LEDDA_A).GetMethod("IsMatchingArchive", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(leddaA, new object[] { archive });
+
+            Assert.Equal(true, reconnue);
+        }
+
+        /// <summary>
+        /// Deux accès à la base gardent chacun leur chaîne de connexion.
+        /// </summary>
+        [Fact]
+        public void DeuxAccesALaBaseGardentChacunLeurChaine()
+        {
+            QUATEVIA.API.PP.UTILS.BD.BDLib premiere = new QUATEVIA.API.PP.UTILS.BD.BDLib("Data Source=premiere.mdb");
+            new QUATEVIA.API.PP.UTILS.BD.BDLib("Data Source=seconde.mdb");
+
+            Assert.Equal("Data Source=premiere.mdb", premiere.ConnectionString);
         }
 
         [Theory]

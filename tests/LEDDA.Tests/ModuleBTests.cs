@@ -30,6 +30,16 @@ namespace LEDDA.Tests
                 Assert.Equal(dossier, Outils.Champ<TextBox>(fenetre, "txtModuleBDestOutput").Text);
                 Outils.Champ<TextBox>(fenetre, "txtFileToProcessB").Text = ldd;
 
+                // Les choix de l'onglet B tiennent aux mises en page suivantes de l'onglet.
+                string sortie = Directory.CreateDirectory(Path.Combine(dossier, "sortie B")).FullName;
+                string sauvegarde = Directory.CreateDirectory(Path.Combine(dossier, "sauvegarde B")).FullName;
+                Outils.Champ<TextBox>(fenetre, "txtModuleBDestOutput").Text = sortie;
+                Outils.Champ<TextBox>(fenetre, "txtModuleBSauvegarde").Text = sauvegarde;
+                Outils.MessagesAffiches(() => Outils.Champ<TabPage>(fenetre, "tabModuleB").PerformLayout());
+                Assert.Equal(ldd, Outils.Champ<TextBox>(fenetre, "txtFileToProcessB").Text);
+                Assert.Equal(sortie, Outils.Champ<TextBox>(fenetre, "txtModuleBDestOutput").Text);
+                Assert.Equal(sauvegarde, Outils.Champ<TextBox>(fenetre, "txtModuleBSauvegarde").Text);
+
                 var messages = Outils.MessagesAffiches(() => Outils.Champ<Button>(fenetre, "btnTraiterB").PerformClick());
 
                 Assert.Equal("ADOX : chaîne de connexion refusée, aucune source de données (Data Source=) : \"" + donnees + "\"", messages.Last());

@@ -69,6 +69,10 @@ namespace DataImport
             }
             catch
             {
+                if (sr != null)
+                    sr.Close();
+                if (sw != null)
+                    sw.Close();
                 return 2;
             }
 
@@ -88,17 +92,25 @@ namespace DataImport
 
                 //paramétrage des commandes d'ajout de lignes
                 da.Fill(ds, "T_DQP_PBQP");
-                cmd.Parameters.Add("@code_type", OleDbType.VarChar, 32, "cd_type");
-                cmd.Parameters.Add("@tx_modif", OleDbType.VarChar, 32, "tx_modif");
-                cmd.Parameters.Add("@nb_modif", OleDbType.Double, 0, "nb_modif");
-                cmd.Parameters.Add("@cd_origine", OleDbType.VarChar, 9, "cd_origine");
-                cmd.Parameters.Add("@cd_motif", OleDbType.SmallInt, 0, "cd_motif");
-                cmd.Parameters.Add("@as_aier", OleDbType.SmallInt, 0, "as_aier");
+                //un paramètre par colonne, dans l'ordre et au type de T_DQP_PBQP
+                cmd.Parameters.Add("@code_type", OleDbType.Integer, 0, "cd_type");
+                cmd.Parameters.Add("@tx_modif", OleDbType.Integer, 0, "tx_modif");
+                cmd.Parameters.Add("@nb_modif", OleDbType.Integer, 0, "nb_modif");
+                cmd.Parameters.Add("@cd_origine", OleDbType.VarChar, 1, "cd_origine");
+                cmd.Parameters.Add("@cd_motif", OleDbType.VarChar, 1, "cd_motif");
+                cmd.Parameters.Add("@as_aier", OleDbType.Integer, 0, "as_aier");
                 cmd.Parameters.Add("@tx_an_ctrl", OleDbType.Double, 0, "tx_an_ctrl");
-                cmd.Parameters.Add("@as_dans_rum", OleDbType.SmallInt, 0, "as_dans_rum");
-                cmd.Parameters.Add("@duree_quatevia", OleDbType.Double, 0, "duree_quatevia");
+                cmd.Parameters.Add("@as_dans_rum", OleDbType.VarChar, 1, "as_dans_rum");
+                cmd.Parameters.Add("@duree_quatevia", OleDbType.Integer, 0, "duree_quatevia");
+                cmd.Parameters.Add("@duree_aph", OleDbType.Integer, 0, "duree_aph");
+                cmd.Parameters.Add("@tx_etab_public", OleDbType.Double, 0, "tx_etab_public");
+                cmd.Parameters.Add("@cd_statut", OleDbType.Integer, 0, "cd_statut");
+                cmd.Parameters.Add("@duree_ch", OleDbType.Integer, 0, "duree_ch");
+                cmd.Parameters.Add("@tx_ume", OleDbType.Double, 0, "tx_ume");
+                cmd.Parameters.Add("@tx_medic_disp", OleDbType.Double, 0, "tx_medic_disp");
+                cmd.Parameters.Add("@tx_vigilance", OleDbType.Double, 0, "tx_vigilance");
                 cmd.Parameters.Add("@cd_erreur", OleDbType.VarChar, 255, "cd_erreur");
-                cmd.Parameters.Add("@tx_ghs", OleDbType.LongVarChar, 65535, "tx_ghs");
+                cmd.Parameters.Add("@tx_ghs", OleDbType.Double, 0, "tx_ghs");
                 da.InsertCommand = cmd;
                 ds.Merge(dsX);
                 da.Update(ds, "T_DQP_PBQP");
@@ -159,7 +171,7 @@ namespace DataImport
                 AccesBD AccessBase = new AccesBD(SGBD);
                 while (dr.Read())
                 {
-                    AccessBase.doREQ_ACT(@"INSERT INTO T_DQP_PBQP VALUES (15,'" + AnctypEtab + "'," + dr["nb_modif"].ToString() + ", 'F', 4, 0, 0, 'Y',0, " + dr["nb_modif"].ToString());
+                    AccessBase.doREQ_ACT(@"INSERT INTO T_DQP_PBQP VALUES (15,'" + AnctypEtab + "'," + dr["nb_modif"].ToString() + ", 'F', 4, 0, 0, 'Y',0, " + dr["nb_modif"].ToString() + ",0,0,0,0,0,0, 'COE', 1)");
                 }
                 dr.Close();
                 cmd.Dispose();
@@ -200,7 +212,7 @@ namespace DataImport
                 }
                 sw = new StreamWriter(FichierDonnees + @"\T_DQP_PBQP_Anct.xml", false, Encoding.Default);
 
-                String Chaine = GeneriqueRechercheChaineXML(NumAnct, FichierDonnees + @"\T_D_GEN_DONNEES_ANCT\");
+                String Chaine = GeneriqueRechercheChaineXML(NumAnct, FichierDonnees + @"\T_D_GEN_DONNEES_ANCT");
 
                 //debut de la conversion pour excrire dans le fichier XML
                 if (!string.IsNullOrEmpty(Chaine))
@@ -275,7 +287,9 @@ namespace DataImport
                 XPathDocument docCfg = new XPathDocument(xmlLocalisation);
                 XPathNavigator navCfg = docCfg.CreateNavigator();
                 string xmlCfg = @"//FICHIER_RETOUR_MCO/DONNEES/ANCT[@NUMERO='{0}']";
-                return navCfg.SelectSingleNode(string.Format(xmlCfg, NumAnct)).Value;
+                //sans noeud pour cet ANCT, la chaîne reste vide
+                XPathNavigator noeud = navCfg.SelectSingleNode(string.Format(xmlCfg, NumAnct));
+                return noeud == null ? xResult : noeud.Value;
             }
             else
                 return xResult;
@@ -472,7 +486,7 @@ namespace DataImport
             {
                 cnn.Open();
                 cmd.Connection = cnn;
-                cmd.CommandText = @"SELECT DISTINCT ANCT_NUM FROM T_DQP_PBQP";
+                cmd.CommandText = @"SELECT DISTINCT ANCT_NUM FROM SEJOUR";
                 dr = cmd.ExecuteReader();
                 //Recherche des ANCTs présents.
                 oAccesBD.doREQ_ACT("BEGIN TRANSACTION");
@@ -498,7 +512,7 @@ namespace DataImport
                             break;
                         case (4):
                             string NumAnct = dr["ANCT_NUM"].ToString();
-                            oAccesBD.doREQ_ACT(@"INSERT INTO T_DQP_PBQP (cd_type, tx_modif, nb_modif, cd_origine, cd_motif, as_aier, tx_an_ctrl, as_dans_rum, duree_quatevia, duree_aph, tx_etab_public, cd_statut, duree_ch, tx_ume, tx_medic_disp, tx_vigilance, cd_erreur, tx_ghs) SELECT 10, 1, (SELECT COUNT(NOSEJ_NUM) FROM SEJOUR WHERE (SEJOUR.SEJD_INI = 1) AND (ABS(SEJOUR.ANCT_NUM) = " + NumAnct + @" )), 'F', 4, 0, 0, 'Y', 0, 0,(SELECT COUNT(NOSEJ_NUM) FROM SEJOUR WHERE (SEJOUR.SEJD_INI = 1) AND (ABS(SEJOUR.ANCT_NUM) = " + NumAnct + @" )),0,0,0,0,0,0, 'COE', 1");
+                            oAccesBD.doREQ_ACT(@"INSERT INTO T_DQP_PBQP (cd_type, tx_modif, nb_modif, cd_origine, cd_motif, as_aier, tx_an_ctrl, as_dans_rum, duree_quatevia, duree_aph, tx_etab_public, cd_statut, duree_ch, tx_ume, tx_medic_disp, tx_vigilance, cd_erreur, tx_ghs) SELECT 10, 1, (SELECT COUNT(NOSEJ_NUM) FROM SEJOUR WHERE (SEJOUR.SEJD_INI = 1) AND (ABS(SEJOUR.ANCT_NUM) = " + NumAnct + @" )), 'F', 4, 0, 0, 'Y', 0, 0,(SELECT COUNT(NOSEJ_NUM) FROM SEJOUR WHERE (SEJOUR.SEJD_INI = 1) AND (ABS(SEJOUR.ANCT_NUM) = " + NumAnct + @" )),0,0,0,0,0, 'COE', 1");
                             break;
                         default:
                             return 5;

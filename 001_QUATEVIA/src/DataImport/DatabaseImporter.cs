@@ -55,6 +55,14 @@ namespace DataImport
             }
             catch
             {
+                if (sourceReader != null)
+                {
+                    sourceReader.Close();
+                }
+                if (copyWriter != null)
+                {
+                    copyWriter.Close();
+                }
                 return 2;
             }
             try
@@ -62,14 +70,14 @@ namespace DataImport
                 connection = new OleDbConnection(connectionString);
                 connection.Open();
                 OleDbDataAdapter adapter = new OleDbDataAdapter($"Select * from Z_refFinGallica", connectionString);
-                insertCommand = new OleDbCommand($"Insert into Z_refFinGallica values (?,?,?,?,?,?,?,?,?,?,?,?,?,?)", connection);
+                insertCommand = new OleDbCommand($"Insert into Z_refFinGallica (NUMDOSSIER,GA_CLE_GALL_ACT,GA_CLE_GALL_ANT,GA_MODE_ENTREE,GA_DATE_ENTREE,AN_SORTIE,MO_SORTIE,GA_MODE_SORTIE,NAI_ACT,GA_DEST_HOSPIT,GA_CODE_DIAGNO,GA_CODE_ACTES) values (?,?,?,?,?,?,?,?,?,?,?,?)", connection);
                 xmlSet.ReadXmlSchema(schemaDirectory + $"Z_GALLI.xsd");
                 xmlSet.ReadXml(workDirectory + $"Z_Galli.xml");
                 adapter.Fill(targetSet, $"Z_refFinGallica");
                 insertCommand.Parameters.Add($"NUMDOSSIER", OleDbType.VarChar, 50, $"NUMDOSSIER");
                 insertCommand.Parameters.Add($"GA_CLE_GALL_ACT", OleDbType.VarChar, 32, $"GA_CLE_GALL_ACT");
                 insertCommand.Parameters.Add($"GA_CLE_GALL_ANT", OleDbType.VarChar, 32, $"GA_CLE_GALL_ANT");
-                insertCommand.Parameters.Add($"GA_MODE_ENTREE", OleDbType.Double, 0, $"NUMDOSSIER");
+                insertCommand.Parameters.Add($"GA_MODE_ENTREE", OleDbType.Double, 0, $"GA_MODE_ENTREE");
                 insertCommand.Parameters.Add($"GA_DATE_ENTREE", OleDbType.VarChar, 9, $"GA_DATE_ENTREE");
                 insertCommand.Parameters.Add($"AN_SORTIE", OleDbType.SmallInt, 0, $"AN_SORTIE");
                 insertCommand.Parameters.Add($"MO_SORTIE", OleDbType.SmallInt, 0, $"MO_SORTIE");
@@ -135,7 +143,7 @@ namespace DataImport
                 var database = new AccesBD(connectionString);
                 while (reader.Read())
                 {
-                    database.doREQ_ACT($"update z_refManche set NUMERO_SEJOUR = '" + stayNumber.Replace("'", "''") + $"',ID_DOSSIER = '" + reader[$"Z_SEMA"].ToString().Replace("'", "''") + $"',REFID_ACTIVITE = " + reader[$"NUMDOSSIER"].ToString());
+                    database.doREQ_ACT($"update z_refManche set NUMERO_SEJOUR = '" + stayNumber.Replace("'", "''") + $"',ID_DOSSIER = '" + reader[$"GA_CLE_GALL_ACT"].ToString().Replace("'", "''") + $"',REFID_ACTIVITE = " + reader[$"NUMDOSSIER"].ToString() + $" where NUMDOSSIER = '" + reader[$"NUMDOSSIER"].ToString().Replace("'", "''") + $"'");
                 }
 
                 reader.Close();
@@ -192,9 +200,10 @@ namespace DataImport
                 String data = ReadRecordData(recordId, workDirectory + $"Z_Galli.xml");
                 if (!String.IsNullOrEmpty(data))
                 {
-                    for (int index = 0; index < data.Length / lineWidth; index++)
+                    // The last line keeps the trailing part shorter than lineWidth.
+                    for (int index = 0; index * lineWidth < data.Length; index++)
                     {
-                        writer.WriteLine(data.Substring(index * lineWidth, lineWidth));
+                        writer.WriteLine(data.Substring(index * lineWidth, Math.Min(lineWidth, data.Length - index * lineWidth)));
                     }
                 }
             }
@@ -256,7 +265,7 @@ namespace DataImport
                 {
                     database.doREQ_ACT($"Create Table extLimitazomi2Import (F1 MEMO,[F2] MEMO)");
                 }
-                database.doREQ_ACT(String.Format("update z_refmanche set original = {0}", recordId));
+                database.doREQ_ACT(String.Format("update z_refmanche set original = {0} where Val(NUMDOSSIER) = {0}", recordId));
                 return true;
             }
             catch
@@ -391,7 +400,7 @@ WHERE f1 like '%LID%' and MID(f1,10,1) = '1' and f1 <> '' and NOT MID(l.f2,1,19)
                 connection.Open();
                 command = new OleDbCommand();
                 command.Connection = connection;
-                command.CommandText = String.Format($"select numdossier,mid(f2,20,7) & mid(f2,35,2) & Format(CINT(mid(f1,12,2))-1,'00') & mid(f2,40,8) from Z_Limitaoef group by numdossier");
+                command.CommandText = String.Format($"select numdossier,First(mid(f2,20,7) & mid(f2,35,2) & Format(CINT(mid(f1,12,2))-1,'00') & mid(f2,40,8)) from Z_Limitaoef group by numdossier");
                 reader = command.ExecuteReader();
                 while (reader.Read())
                 {
@@ -812,7 +821,7 @@ FROM Z_Limiegalite WHERE zq1concaten='" + recordNumber.Replace("'", "''") + @"' 
                     command = new OleDbCommand();
                     connection.Open();
                     command.Connection = connection;
-                    command.CommandText = String.Format("Select Z_NOM_FICH_PROVENANCE from z_refhelionhn_{0} Group by Z_NOM_FICH_PROVENANCE", tableSuffix);
+                    command.CommandText = String.Format("Select Z_NOM_FICH_PROVENANCE,Z_GENERATEUR_FICHIER_IDSIH from z_refhelionhn_{0} Group by Z_NOM_FICH_PROVENANCE,Z_GENERATEUR_FICHIER_IDSIH", tableSuffix);
                     using (reader = command.ExecuteReader())
                     {
                         string extractedFile = string.Empty;
@@ -882,8 +891,10 @@ FROM Z_Limiegalite WHERE zq1concaten='" + recordNumber.Replace("'", "''") + @"' 
                                 using (BinaryReader binaryReader = new BinaryReader(System.IO.File.Open(stayFile, FileMode.Open)))
                                 {
                                     string record = string.Empty;
-                                    binaryReader.BaseStream.Seek(Convert.ToInt32(reader[$"Z_DEBUT_FIN_STRUCTURE"]), SeekOrigin.Begin);
-                                    record = encoding.GetString(binaryReader.ReadBytes(Convert.ToInt32(reader[$"Z_DEBUT_FIN_STRUCTURE"])));
+                                    // Same start and length pair as in ExportStructures.
+                                    String[] bounds = reader[$"Z_DEBUT_FIN_STRUCTURE"].ToString().Split($"?".ToCharArray());
+                                    binaryReader.BaseStream.Seek(Convert.ToInt32(bounds[0]), SeekOrigin.Begin);
+                                    record = encoding.GetString(binaryReader.ReadBytes(Convert.ToInt32(bounds[1])));
                                     writer.WriteLine("DTBSORTIE01,{0},{1},{2}", stayKey, record.Substring(27, 20), record);
                                 }
                             }
@@ -1058,9 +1069,10 @@ FROM Z_Limiegalite WHERE zq1concaten='" + recordNumber.Replace("'", "''") + @"' 
                 using (StreamWriter writer = new StreamWriter(schemaFile, false, System.Text.Encoding.Default))
                 {
                     writer.WriteLine("[Postime.txt]");
-                    writer.WriteLine("Format=FixedLength");
+                    // Postime.txt is written comma-separated (ExportStructures, ExportStay).
+                    writer.WriteLine("Format=CSVDelimited");
                     writer.WriteLine("ColNameHeader=False");
-                    writer.WriteLine("Col1=F1 Text Width 33");
+                    writer.WriteLine("Col1=F1 Text");
                     writer.WriteLine("CharacterSet=ANSI");
                     writer.WriteLine("Col2=Z_nometab Text");
                     writer.WriteLine("Col3=Z_AM Text");

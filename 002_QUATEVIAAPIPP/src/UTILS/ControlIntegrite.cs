@@ -13,21 +13,24 @@ namespace QUATEVIA.API.PP.UTILS {
         /// <summary>
         /// Hashes the files' contents joined in array order into one temporary file, so the same
         /// files in another order give another fingerprint. An empty list, or any read or write
-        /// failure, gives an empty string rather than an exception.
+        /// failure, gives an empty string rather than an exception; the temporary file is removed
+        /// either way.
         /// </summary>
         public string CalculHashFiles(string[] sFilesPath) {
             if (sFilesPath.Length == 0) {
                 return "";
             }
+            TempFileCollection cTemp = new TempFileCollection();
+            FileStream cTempFile = null;
             try {
                 string sHash="";
-                TempFileCollection cTemp = new TempFileCollection();
                 // Registering the file with the collection lets cTemp.Delete remove it once the
                 // fingerprint is taken.
                 cTemp.AddFile(cTemp.BasePath + "~ctlint.tmp", false);
-                FileStream cTempFile = new FileStream(cTemp.BasePath + "~ctlint.tmp", FileMode.Create);
+                cTempFile = new FileStream(cTemp.BasePath + "~ctlint.tmp", FileMode.Create);
                 for (int i = 0; i < sFilesPath.Length; i++) {
-                    FileStream cFichier = new FileStream(sFilesPath[i], FileMode.Open);
+                    // Read access only: a read-only file, or one another process reads, is hashed too.
+                    FileStream cFichier = new FileStream(sFilesPath[i], FileMode.Open, FileAccess.Read);
                     byte[] aBuf=new byte[cFichier.Length];
                     cFichier.Read(aBuf, 0, (int)cFichier.Length);
                     cTempFile.Write(aBuf, 0, (int)cFichier.Length);
@@ -42,6 +45,12 @@ namespace QUATEVIA.API.PP.UTILS {
             }
             catch (Exception) {
                 return "";
+            }
+            finally {
+                if (cTempFile != null) {
+                    cTempFile.Close();
+                }
+                cTemp.Delete();
             }
         }
 
@@ -132,12 +141,17 @@ namespace QUATEVIA.API.PP.UTILS {
             // With Encoding.UTF8, StreamWriter writes a byte order mark, and that mark is part of
             // the hashed bytes.
             StreamWriter sw = new StreamWriter(cTemp.BasePath + "~signver.tmp", false, System.Text.Encoding.UTF8);
-            for (int i = 0; i < saLstFic.Length; i++) {
-                sw.WriteLine(CalculHashFile(saLstFic[i]));
+            try {
+                for (int i = 0; i < saLstFic.Length; i++) {
+                    sw.WriteLine(CalculHashFile(saLstFic[i]));
+                }
+                sw.Close();
+                sSign = CalculHashFile(cTemp.BasePath + "~signver.tmp");
+            } finally {
+                // A file that cannot be hashed still closes the writer and removes the temporary file.
+                sw.Close();
+                cTemp.Delete();
             }
-            sw.Close();
-            sSign = CalculHashFile(cTemp.BasePath + "~signver.tmp");
-            cTemp.Delete();
             return sSign;
         }
 
@@ -156,6 +170,10 @@ namespace QUATEVIA.API.PP.UTILS {
         public bool GenereManifesteMulti(string[] sFilePath, string sFileManifestePath) {
             try {
                 string sValeur=CalculHashFiles(sFilePath);
+                // An empty fingerprint means a listed file could not be read: no manifest is written.
+                if (sValeur == "") {
+                    return false;
+                }
                 StreamWriter sw=new StreamWriter(sFileManifestePath);
                 sw.WriteLine(sValeur);
                 sw.Close();

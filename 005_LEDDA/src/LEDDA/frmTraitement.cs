@@ -34,10 +34,15 @@ namespace LEDDA
         private QUATEVIA.API.PP.LEDDA.LEDDA_A leddaA;
 
         /// <summary>
-        /// Rebuilt on every layout pass of the stage B tab, so any value set on it between passes
-        /// is lost unless it lives in Statemod_a.
+        /// Rebuilt on every layout pass of the stage B tab; the stage B file chosen in the form is
+        /// carried over to each new instance.
         /// </summary>
         private QUATEVIA.API.PP.LEDDA.LEDDA_B leddaB;
+
+        /// <summary>
+        /// Stage A state whose folders were last copied into the stage B fields.
+        /// </summary>
+        private QUATEVIA.API.PP.LEDDA.LEDDA_A etatRelie;
 
         private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.GroupBox grpInfoA;
@@ -722,43 +727,42 @@ namespace LEDDA
                     // passed to CalculVersion as null.
                     string[] fichiersFx = new string[30];
 
-                    // These paths are built from the current directory, while VERSION.txt is read
-                    // from the startup path. The two differ when the program is started from
-                    // another folder.
-                    fichiersFx[0] = Environment.CurrentDirectory + @"\LEDDA.exe";
-                    fichiersFx[1] = Environment.CurrentDirectory + @"\Controle Integrite.dll";
-                    fichiersFx[2] = Environment.CurrentDirectory + @"\LEDDA_Ambulatoire.dll";
-                    fichiersFx[3] = Environment.CurrentDirectory + @"\LEDDA_Psy.dll";
-                    fichiersFx[4] = Environment.CurrentDirectory + @"\LEDDA_RSS.dll";
-                    fichiersFx[5] = Environment.CurrentDirectory + @"\LEDDA_Ssr.dll";
-                    fichiersFx[6] = Environment.CurrentDirectory + @"\LEDDA_Ssr_bis.dll";
-                    fichiersFx[7] = Environment.CurrentDirectory + @"\LEDDA_Amo.dll";
-                    fichiersFx[8] = Environment.CurrentDirectory + @"\LEDDA_Rum.dll";
-                    fichiersFx[9] = Environment.CurrentDirectory + @"\LEDDA_Rum_bis.dll";
-                    fichiersFx[10] = Environment.CurrentDirectory + @"\LEDDA_Had.dll";
-                    fichiersFx[11] = Environment.CurrentDirectory + @"\LEDDA_Had_bis.dll";
-                    fichiersFx[12] = Environment.CurrentDirectory + @"\LEDDA_UathInt.dll";
-                    fichiersFx[13] = Environment.CurrentDirectory + @"\LEDDA_Uath.dll";
-                    fichiersFx[14] = Environment.CurrentDirectory + @"\LEDDA_Ucd.dll";
-                    fichiersFx[15] = Environment.CurrentDirectory + @"\LEDDA_Csn.dll";
-                    fichiersFx[16] = Environment.CurrentDirectory + @"\LEDDA_Acem.dll";
-                    fichiersFx[17] = Environment.CurrentDirectory + @"\ChargementTable.dll";
-                    fichiersFx[18] = Environment.CurrentDirectory + @"\LEDDA_A.dll";
-                    fichiersFx[19] = Environment.CurrentDirectory + @"\LEDDA_B.dll";
-                    fichiersFx[20] = Environment.CurrentDirectory + @"\LEDDA_Engine.dll";
-                    fichiersFx[21] = Environment.CurrentDirectory + @"\LEDDA_ImportUNCAM.dll";
-                    fichiersFx[22] = Environment.CurrentDirectory + @"\Quatevia.Common.dll";
-                    fichiersFx[23] = Environment.CurrentDirectory + @"\Quatevia.Common.Log.dll";
-                    fichiersFx[24] = Environment.CurrentDirectory + @"\Quatevia.Core.Common.dll";
-                    fichiersFx[25] = Environment.CurrentDirectory + @"\Quatevia.Core.Log.dll";
-                    fichiersFx[26] = Environment.CurrentDirectory + @"\Quatevia.LEDDA.Common.dll";
-                    fichiersFx[27] = Environment.CurrentDirectory + @"\CommonSQLiteEditor.dll";
-                    fichiersFx[28] = Environment.CurrentDirectory + @"\System.Data.SQLite.DLL";
-                    fichiersFx[29] = Environment.CurrentDirectory + @"\System.Data.SQLite.EF6.dll";
+                    // These paths are built from the startup path, like VERSION.txt, whatever
+                    // folder the program is started from.
+                    fichiersFx[0] = Application.StartupPath + @"\LEDDA.exe";
+                    fichiersFx[1] = Application.StartupPath + @"\Controle Integrite.dll";
+                    fichiersFx[2] = Application.StartupPath + @"\LEDDA_Ambulatoire.dll";
+                    fichiersFx[3] = Application.StartupPath + @"\LEDDA_Psy.dll";
+                    fichiersFx[4] = Application.StartupPath + @"\LEDDA_RSS.dll";
+                    fichiersFx[5] = Application.StartupPath + @"\LEDDA_Ssr.dll";
+                    fichiersFx[6] = Application.StartupPath + @"\LEDDA_Ssr_bis.dll";
+                    fichiersFx[7] = Application.StartupPath + @"\LEDDA_Amo.dll";
+                    fichiersFx[8] = Application.StartupPath + @"\LEDDA_Rum.dll";
+                    fichiersFx[9] = Application.StartupPath + @"\LEDDA_Rum_bis.dll";
+                    fichiersFx[10] = Application.StartupPath + @"\LEDDA_Had.dll";
+                    fichiersFx[11] = Application.StartupPath + @"\LEDDA_Had_bis.dll";
+                    fichiersFx[12] = Application.StartupPath + @"\LEDDA_UathInt.dll";
+                    fichiersFx[13] = Application.StartupPath + @"\LEDDA_Uath.dll";
+                    fichiersFx[14] = Application.StartupPath + @"\LEDDA_Ucd.dll";
+                    fichiersFx[15] = Application.StartupPath + @"\LEDDA_Csn.dll";
+                    fichiersFx[16] = Application.StartupPath + @"\LEDDA_Acem.dll";
+                    fichiersFx[17] = Application.StartupPath + @"\ChargementTable.dll";
+                    fichiersFx[18] = Application.StartupPath + @"\LEDDA_A.dll";
+                    fichiersFx[19] = Application.StartupPath + @"\LEDDA_B.dll";
+                    fichiersFx[20] = Application.StartupPath + @"\LEDDA_Engine.dll";
+                    fichiersFx[21] = Application.StartupPath + @"\LEDDA_ImportUNCAM.dll";
+                    fichiersFx[22] = Application.StartupPath + @"\Quatevia.Common.dll";
+                    fichiersFx[23] = Application.StartupPath + @"\Quatevia.Common.Log.dll";
+                    fichiersFx[24] = Application.StartupPath + @"\Quatevia.Core.Common.dll";
+                    fichiersFx[25] = Application.StartupPath + @"\Quatevia.Core.Log.dll";
+                    fichiersFx[26] = Application.StartupPath + @"\Quatevia.LEDDA.Common.dll";
+                    fichiersFx[27] = Application.StartupPath + @"\CommonSQLiteEditor.dll";
+                    fichiersFx[28] = Application.StartupPath + @"\System.Data.SQLite.DLL";
+                    fichiersFx[29] = Application.StartupPath + @"\System.Data.SQLite.EF6.dll";
 
                     // Only the last line counts. Each line must be at least 42 characters long,
                     // since 10 + 32 = 42. A shorter line throws, the message is shown, and the
-                    // form stays open.
+                    // form closes.
                     while ((line = sr.ReadLine()) != null)
                     {
                         versionAttenduLeDda = line.Substring(10, 32);
@@ -778,6 +782,8 @@ namespace LEDDA
                 {
                     MessageBox.Show(ex.Message, "LEDDA", MessageBoxButtons.OK);
                     new LeddaException(ex.Message, ex);
+                    // A version that cannot be computed fails the check, as a mismatch does.
+                    this.Close();
                 }
             }
         }
@@ -798,6 +804,7 @@ namespace LEDDA
 
 
                 this.leddaB = new LEDDA_B();
+                this.leddaB.FileToProcess = this.txtFileToProcessB.Text;
 
 
                 if (this.leddaA != null)
@@ -809,15 +816,26 @@ namespace LEDDA
                 }
 
 
+                // The stage B folders are taken from the stage A state only when another state is
+                // linked, so the user's own stage B choices survive later layout passes.
+                bool nouvelEtat = this.leddaB.Statemod_a != this.etatRelie;
+                this.etatRelie = this.leddaB.Statemod_a;
+
                 if (this.leddaB.Statemod_a != null)
                 {
                     this.txtFileAProcessA.Text = ((QUATEVIA.API.PP.LEDDA.LEDDA_Engine)this.leddaB.Statemod_a).FE_FileName;
                     this.txtSauvegarde.Text = ((QUATEVIA.API.PP.LEDDA.LEDDA_Engine)this.leddaB.Statemod_a).SavDirName;
-                    this.txtModuleBSauvegarde.Text = ((QUATEVIA.API.PP.LEDDA.LEDDA_Engine)this.leddaB.Statemod_a).SavDirName;
+                    if (nouvelEtat)
+                    {
+                        this.txtModuleBSauvegarde.Text = ((QUATEVIA.API.PP.LEDDA.LEDDA_Engine)this.leddaB.Statemod_a).SavDirName;
+                    }
                     this.txtReferentiel.Text = ((QUATEVIA.API.PP.LEDDA.LEDDA_Engine)this.leddaB.Statemod_a).ExportDirectory;
-                    this.txtModuleBDestOutput.Text = ((QUATEVIA.API.PP.LEDDA.LEDDA_Engine)this.leddaB.Statemod_a).ExportDirectory;
-                    // leddaB was just created, so FileToProcess holds the value from its
-                    // construction, not the user's last choice.
+                    if (nouvelEtat)
+                    {
+                        this.txtModuleBDestOutput.Text = ((QUATEVIA.API.PP.LEDDA.LEDDA_Engine)this.leddaB.Statemod_a).ExportDirectory;
+                    }
+                    // leddaB was just created and given the file shown in the form, so the user's
+                    // last choice stays.
                     this.txtFileToProcessB.Text = this.leddaB.FileToProcess;
                     this.txtIdeFinessB.Text = ((QUATEVIA.API.PP.LEDDA.LEDDA_Engine)this.leddaB.Statemod_a).FINESS;
                     this.txtIdeFinessA.Text = ((QUATEVIA.API.PP.LEDDA.LEDDA_Engine)this.leddaB.Statemod_a).FINESS;

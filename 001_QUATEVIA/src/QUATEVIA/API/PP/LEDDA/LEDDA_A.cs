@@ -82,7 +82,7 @@ namespace QUATEVIA.API.PP.LEDDA
 				double value = Convert.ToDouble(bDLib.doREQ_SEL("select min([Numero administratif]) from RSF"));
 				double value2 = Convert.ToDouble(bDLib.doREQ_SEL("select max([Numero administratif]) from RSF"));
 				bDLib.doREQ_ACT("Insert into temp_facturation values (\"MINRSF\"," + value.ToString() + ")");
-				bDLib.doREQ_ACT("Insert into temp_facturation values (\"MINRSF\"," + value2.ToString() + ")");
+				bDLib.doREQ_ACT("Insert into temp_facturation values (\"MAXRSF\"," + value2.ToString() + ")");
 			}
 			catch (Exception ex)
 			{
@@ -405,7 +405,8 @@ namespace QUATEVIA.API.PP.LEDDA
 				bool num = base.SignRef != "TEST" && base.Annee >= 2015 && base.Annee <= 2016;
 				if (num)
 				{
-					ConvertArchiveFiles(rssfile, Directory.GetFiles(base.WksDirName + "recupzip\\", "*.TRA")[0], trafile, Directory.GetFiles(base.WksDirName + "recupzip\\", "*.STA")[0], stafile);
+					ConvertArchiveFiles(rssfile, Directory.GetFiles(base.WksDirName + "recupzip\\", "*.TRA")[0], trafile, Directory.GetFiles(base.WksDirName + "recupzip\\", "*.STA")[0], base.WksDirName + "recupzip\\SAV.tmp");
+					File.Copy(Directory.GetFiles(base.WksDirName + "recupzip\\", "*.STA")[0], stafile);
 					truncFile(Directory.GetFiles(base.WksDirName + "recupzip\\", "*.SEC")[0], rsafile);
 				}
 				else
@@ -486,7 +487,7 @@ namespace QUATEVIA.API.PP.LEDDA
 				oleDbConnection.Open();
 				using OleDbCommand oleDbCommand = new OleDbCommand();
 				oleDbCommand.Connection = oleDbConnection;
-				oleDbCommand.CommandText = "SELECT * FROM RSF ORDER BY ID_EMET_[Numero administratif] ASC";
+				oleDbCommand.CommandText = "SELECT * FROM RSSTmp ORDER BY NumAdm ASC";
 				using OleDbDataReader oleDbDataReader = oleDbCommand.ExecuteReader();
 				string text = string.Empty;
 				while (oleDbDataReader.Read())
@@ -607,7 +608,7 @@ namespace QUATEVIA.API.PP.LEDDA
 				{
 					accesBD.doREQ_ACT("create table RSSTmp (Settings_Import text,NumAdm text)");
 				}
-				accesBD.doREQ_ACT("CREATE INDEX  id_emet_numero_administratif ON RSSTmp (NumAdm text);");
+				accesBD.doREQ_ACT("CREATE INDEX  id_emet_numero_administratif ON RSSTmp (NumAdm);");
 			}
 			catch
 			{
@@ -927,14 +928,14 @@ namespace QUATEVIA.API.PP.LEDDA
 					// matches SignDataArchive wins.
 					if (!Regex.IsMatch(text3, "^.*RSP[0-9]*\\.xml$", RegexOptions.IgnoreCase))
 					{
-						text2 = text2 + text3 + "-";
+						text2 = text2 + text3 + "?";
 					}
 				}
 				if (text2 != string.Empty)
 				{
 					text2 = text2.Substring(0, text2.Length - 1);
 				}
-				array2 = text2.Split("-".ToCharArray());
+				array2 = text2.Split("?".ToCharArray());
 				if (base.CalculVersion(array2) == base.SignDataArchive)
 				{
 					return true;
@@ -945,14 +946,14 @@ namespace QUATEVIA.API.PP.LEDDA
 				{
 					if (!Regex.IsMatch(text4, ".*sav.xml$", RegexOptions.IgnoreCase))
 					{
-						text2 = text2 + text4 + "-";
+						text2 = text2 + text4 + "?";
 					}
 				}
 				if (text2 != string.Empty)
 				{
 					text2 = text2.Substring(0, text2.Length - 1);
 				}
-				array2 = text2.Split("-".ToCharArray());
+				array2 = text2.Split("?".ToCharArray());
 				if (base.CalculVersion(array2) == base.SignDataArchive)
 				{
 					return true;
@@ -1056,10 +1057,9 @@ namespace QUATEVIA.API.PP.LEDDA
 				accesBD.doREQ_ACT("alter table RSS add column ID_EMETTEUR int");
 				accesBD.doREQ_ACT("alter table RSS add column `Numero administratif` int");
 				// Access Mid is 1-based, so this takes characters 11 to 19 as the administrative
-				// number and 1 to 9 as the emitter. Only rows whose uppercased slice sorts after
-				// "NUMERODEM" are filled; a row whose slice equals that text keeps both columns
-				// null.
-				accesBD.doREQ_ACT("update RSS set `Numero administratif` = mid(Settings_Import,11,9), ID_EMETTEUR = mid(Settings_Import,1,9) where StrComp(ucase(Mid([Settings_Import],11,9)),\"NUMERODEM\") > 0");
+				// number and 1 to 9 as the emitter. Every row is filled but a heading row, whose
+				// uppercased slice reads "NUMERODEM"; that row keeps both columns null.
+				accesBD.doREQ_ACT("update RSS set `Numero administratif` = mid(Settings_Import,11,9), ID_EMETTEUR = mid(Settings_Import,1,9) where StrComp(ucase(Mid([Settings_Import],11,9)),\"NUMERODEM\") <> 0");
 			}
 			catch
 			{
@@ -1174,9 +1174,9 @@ namespace QUATEVIA.API.PP.LEDDA
 					throw new Quatevia.LEDDA.Common.LeddaException(GetErrorMessage(num));
 				}
 				QUATEVIA.API.PP.UTILS.BD.BDLib bDLib = new QUATEVIA.API.PP.UTILS.BD.BDLib(base.ConnectionString);
-				if (bDLib.TableExists("temp_Facturation"))
+				if (bDLib.TableExists("temp_InfoRSF"))
 				{
-					bDLib.doREQ_ACT("Drop Table temp_Facturation");
+					bDLib.doREQ_ACT("Drop Table temp_InfoRSF");
 				}
 				// FixNumAdm keeps the first 8 characters plus the last one. "1234567890" becomes
 				// "123456780", and a 9-character value comes back unchanged.
@@ -1185,8 +1185,8 @@ namespace QUATEVIA.API.PP.LEDDA
 				bDLib.doREQ_ACT("");
 				double value = Convert.ToDouble(bDLib.doREQ_SEL("select min([Numero administratif]) from RSF"));
 				double value2 = Convert.ToDouble(bDLib.doREQ_SEL("select max([Numero administratif]) from RSF"));
-				bDLib.doREQ_ACT("Insert into temp_facturation values (\"MINRSF\"," + value.ToString() + ")");
-				bDLib.doREQ_ACT("Insert into temp_facturation values (\"MINRSF\"," + value2.ToString() + ")");
+				bDLib.doREQ_ACT("Insert into temp_InfoRSF (Itemp_Code, Itemp_Num) values (\"MINRSF\"," + value.ToString() + ")");
+				bDLib.doREQ_ACT("Insert into temp_InfoRSF (Itemp_Code, Itemp_Num) values (\"MAXRSF\"," + value2.ToString() + ")");
 			}
 			catch (Exception ex)
 			{
@@ -1298,6 +1298,17 @@ namespace QUATEVIA.API.PP.LEDDA
 			catch
 			{
 				throw;
+			}
+			finally
+			{
+				if (oleDbDataReader != null)
+				{
+					oleDbDataReader.Close();
+				}
+				if (oleDbConnection != null)
+				{
+					oleDbConnection.Close();
+				}
 			}
 		}
 

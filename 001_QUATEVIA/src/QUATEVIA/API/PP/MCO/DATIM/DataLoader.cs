@@ -12,12 +12,12 @@ namespace QUATEVIA.API.PP.MCO.DATIM
         /// <summary>
         /// Chaine de connexion
         /// </summary>
-        private static string sConxString;
+        private string sConxString;
 
         /// <summary>
         /// Répertoire de travail de l'application
         /// </summary>
-        private static string sWksDir;
+        private string sWksDir;
 
         #region "variables et méthodes externes"
 
@@ -44,10 +44,8 @@ namespace QUATEVIA.API.PP.MCO.DATIM
         /// <param name="sRepTrav">Répertoire de travail</param>
         public DataLoader(string sConnexion, string sRepTrav)
         {
-            // Both fields are static, so the most recently constructed loader sets the connection
-            // and working directory for every instance in the process.
-            DataLoader.sConxString = sConnexion;
-            DataLoader.sWksDir = sRepTrav;
+            this.sConxString = sConnexion;
+            this.sWksDir = sRepTrav;
         }
 
         /// <summary>
@@ -59,7 +57,7 @@ namespace QUATEVIA.API.PP.MCO.DATIM
             // By default the format descriptors are read from the "sys\fmt" folder under the
             // working directory. Example: working directory "C:\w" gives
             // "C:\w\sys\fmt\rsa_fix_214.fmt".
-            return this.ImporterFicExt(sNomFic, DataLoader.sWksDir + "\\sys\\fmt", sFmt, iTypBD);
+            return this.ImporterFicExt(sNomFic, this.sWksDir + "\\sys\\fmt", sFmt, iTypBD);
         }
 
         /// <summary>
@@ -78,7 +76,7 @@ namespace QUATEVIA.API.PP.MCO.DATIM
              * - '214' : RSA 2014
              */
 
-            string sRepWrk = DataLoader.sWksDir;
+            string sRepWrk = this.sWksDir;
 
             // sNomFicCur is the file actually handed to the splitter. It starts as the caller's
             // file and may be replaced by the pre-treated file.
@@ -172,20 +170,20 @@ namespace QUATEVIA.API.PP.MCO.DATIM
                 return false;
 
             //Chargement dans la base des fichiers bruts
-            QUATEVIA.API.PP.UTILS.BD.AccesBD accBD = new PP.UTILS.BD.AccesBD(DataLoader.sConxString);
+            QUATEVIA.API.PP.UTILS.BD.AccesBD accBD = new PP.UTILS.BD.AccesBD(this.sConxString);
 
             // Tables are loaded in the fixed order T_RSA, T_VAR, T_DIA, T_ACT. If one load fails,
             // the tables loaded before it stay in the database.
-            if (!accBD.ImporterFichier(sRepWrk = DataLoader.sWksDir + "\\rsa_fix.txt", "T_RSA", iTypBD))
+            if (!accBD.ImporterFichier(sRepWrk = this.sWksDir + "\\rsa_fix.txt", "T_RSA", iTypBD))
                 return false;
 
-            if (!accBD.ImporterFichier(sRepWrk = DataLoader.sWksDir + "\\rsa_var.txt", "T_VAR", iTypBD))
+            if (!accBD.ImporterFichier(sRepWrk = this.sWksDir + "\\rsa_var.txt", "T_VAR", iTypBD))
                 return false;
 
-            if (!accBD.ImporterFichier(sRepWrk = DataLoader.sWksDir + "\\rsa_dia.txt", "T_DIA", iTypBD))
+            if (!accBD.ImporterFichier(sRepWrk = this.sWksDir + "\\rsa_dia.txt", "T_DIA", iTypBD))
                 return false;
 
-            if (!accBD.ImporterFichier(sRepWrk = DataLoader.sWksDir + "\\rsa_act.txt", "T_ACT", iTypBD))
+            if (!accBD.ImporterFichier(sRepWrk = this.sWksDir + "\\rsa_act.txt", "T_ACT", iTypBD))
                 return false;
 
             return true;

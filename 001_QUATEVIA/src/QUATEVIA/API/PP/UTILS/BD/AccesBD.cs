@@ -10,10 +10,9 @@ namespace QUATEVIA.API.PP.UTILS.BD
 
 
         /// <summary>
-        /// Static field: every new AccesBD overwrites the connection string used by all existing
-        /// instances, so the last constructed one wins.
+        /// Chaque instance garde sa propre chaîne de connexion.
         /// </summary>
-        private static string _stringConnect;
+        private string _stringConnect;
 
 
 		public AccesBD(string sCnxString)
@@ -163,9 +162,7 @@ namespace QUATEVIA.API.PP.UTILS.BD
                     sRequete = "SELECT * INTO " + sTableSql + " FROM [TEXT;FMT=Delimited;HDR=No;DATABASE=" + fi.DirectoryName + "\\" + fi.Name + "]";
                     break;
                 case 2:
-                    // Type 2 joins the directory with the full file name as given, unlike type 1,
-                    // which uses only fi.Name.
-                    sRequete = "SELECT * INTO " + sTableSql + " FROM [;DATABASE=" + fi.DirectoryName + "\\" + sNomFichier + "]";
+                    sRequete = "SELECT * INTO " + sTableSql + " FROM [;DATABASE=" + fi.DirectoryName + "\\" + fi.Name + "]";
                     break;
                 default:
                     return false;
