@@ -178,6 +178,8 @@ namespace QUATEVIA.API.PP.DATIM.EXTRACT
             }
             catch
             {
+                if (srfich != null) srfich.Close();
+                if (swfich != null) swfich.Close();
                 return 2;
             }
 
@@ -255,7 +257,7 @@ namespace QUATEVIA.API.PP.DATIM.EXTRACT
                                     OleDbCommand oCmd = new OleDbCommand();
                                     oCmd.Connection = conn;
                                     oCmd.CommandText = odbr[0].ToString();
-                                    String value = oCmd.ExecuteScalar().ToString();
+                                    String value = Convert.ToString(oCmd.ExecuteScalar());
                                     if (!string.IsNullOrEmpty(value))
                                     {
                                         oCommand.Connection = conn;

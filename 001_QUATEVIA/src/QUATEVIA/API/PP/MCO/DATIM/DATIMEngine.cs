@@ -329,11 +329,11 @@ namespace QUATEVIA.API.PP.MCO.DATIM
                    string sSql = "UPDATE T_RESULDATIM SET T_RESULDATIM.SCORE=" + sTmp + " WHERE (T_RESULDATIM.TEST=" + iNotest.ToString() + ")";
                    accBD.doREQ_ACT(sSql);
                }
-               catch
+               catch (MissingMethodException)
                {
-                   // If the call fails for any reason, including an error inside the called
-                   // method, sScore is used instead as a SQL expression over the joined result and
-                   // reference columns, such as "REF_TEST_DATIM.PONDER".
+                   // When no method has that name, sScore is used instead as a SQL expression over
+                   // the joined result and reference columns, such as "REF_TEST_DATIM.PONDER". An
+                   // error inside a named method is not caught here.
                    string sSql = "UPDATE T_RESULDATIM  " +
                                      "INNER JOIN REF_TEST_DATIM ON T_RESULDATIM.TEST = REF_TEST_DATIM.TEST " +
                                      "SET T_RESULDATIM.SCORE=" + sScore +
