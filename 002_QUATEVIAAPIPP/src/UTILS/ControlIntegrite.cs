@@ -40,7 +40,6 @@ namespace QUATEVIA.API.PP.UTILS {
                 cTempFile.Close();
                 // The temporary stream must be closed first, so the hash sees every byte written.
                 sHash = CalculHashFile(cTemp.BasePath + "~ctlint.tmp");
-                cTemp.Delete();
                 return sHash;
             }
             catch (Exception) {
